@@ -151,7 +151,7 @@ namespace Quadelor.ConvertDoc2Html
 				// The output replaces the extension with .htm in the same folder, for example
 				// C:\Docs\a.docx becomes C:\Docs\a.htm, overwriting any existing file of that
 				// name.
-				string htmlfile = f.DirectoryName + @"\" + f.Name.Substring(0, f.Name.Length - f.Extension.Length) + ".htm";
+				string htmlfile = f.DirectoryName + Path.DirectorySeparatorChar + f.Name.Substring(0, f.Name.Length - f.Extension.Length) + ".htm";
 
 				// Open Word file
 				word.Open(fullfilename);
