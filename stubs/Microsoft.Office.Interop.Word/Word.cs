@@ -37,7 +37,7 @@ namespace Microsoft.Office.Interop.Word
 			ref object Format, ref object Encoding, ref object Visible, ref object OpenAndRepair,
 			ref object DocumentDirection, ref object NoEncodingDialog, ref object XMLTransform)
 		{
-			using (ZipArchive package = new ZipArchive(File.OpenRead((string)FileName)))
+			using (ZipArchive package = ZipFile.OpenRead((string)FileName))
 			{
 				ZipArchiveEntry entry = package.GetEntry("word/document.xml");
 				if (entry == null)
