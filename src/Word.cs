@@ -49,8 +49,7 @@ namespace Quadelor
 			{
 				// Check file exists
 				FileInfo fi = new FileInfo(filename);
-				// A missing file is skipped silently, leaving doc as it was, so a following SaveAs
-				// acts on whatever doc holds then.
+				// A missing file fails the open, so a following SaveAs never acts on an earlier doc.
 				if (fi.Exists)
 				{
 					// Need to start word?
@@ -69,6 +68,10 @@ namespace Quadelor
 				
 					// Active document
 					doc.Activate();
+				}
+				else
+				{
+					throw new FileNotFoundException("Could not find the document", filename);
 				}
 			}
 			catch (Exception ex) 

@@ -119,5 +119,19 @@ namespace Quadelor.ConvertDoc2Html.Tests
 			Assert.Contains("Additional confusing error details:", output);
 			Assert.Contains("InvalidDataException", output);
 		}
+
+		[Fact]
+		public void MissingDocumentFailsTheOpenAfterAnEarlierOne()
+		{
+			using (Word word = new Word())
+			{
+				word.Open(WriteDocx("first.docx", "First"));
+
+				Exception ex = Assert.Throws<Exception>(() => word.Open(Path.Combine(folder, "missing.docx")));
+
+				Assert.Equal("Unable to open the document", ex.Message);
+				Assert.IsType<FileNotFoundException>(ex.InnerException);
+			}
+		}
 	}
 }
